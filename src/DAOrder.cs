@@ -374,7 +374,7 @@ GROUP BY b.id
 ORDER BY sure_date DESC,cr_date DESC,code
 
 SELECT * FROM #temp", pt.MainTempTable));
-            sql_1.AppendLine("ORDER BY sure_date DESC,cr_date DESC,code");
+            sql_1.AppendLine("ORDER BY " + pt.PrimaryKey);
 
             pt.Data = db.Query(sql_1.ToString(), null);
             return pt;
